@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using UnityEngine.Networking.Match;
 
 public class CustomNetworkHUD : MonoBehaviour
 {
