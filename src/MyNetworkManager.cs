@@ -54,6 +54,8 @@ public class MyNetworkManager : NetworkManager {
     public override void OnClientDisconnect(NetworkConnection conn)
     {
         Debug.Log("on disconn");
+        NetworkCanvas.enabled = true;
+        GameCanvas.enabled = false;
         base.OnClientDisconnect(conn);
     }
 }

@@ -84,6 +84,11 @@ public class GameTests : IDisposable
         Assert.True(Enabled("GameCanvas"));
         Assert.NotNull(GameObject.Find("Player(Clone)"));
         Assert.False(objects["StartButton"].activeSelf);
+
+        // The host has gone: the next frame returns to the connect screen.
+        Type("frames 1");
+        Assert.True(Enabled("NetworkCanvas"));
+        Assert.False(Enabled("GameCanvas"));
     }
 
     [Fact]

@@ -124,6 +124,17 @@ namespace UnityEngine.Networking
             }
         }
 
+        /// <summary>
+        /// Notices that the host closed this client's connection.
+        /// </summary>
+        void Update()
+        {
+            if (client != null && client.Client.Poll(0, SelectMode.SelectRead) && client.Available == 0)
+            {
+                OnClientDisconnect(new NetworkConnection());
+            }
+        }
+
         public void StopHost()
         {
             if (listener == null)
