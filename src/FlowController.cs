@@ -75,6 +75,19 @@ public class FlowController : NetworkBehaviour {
       
     }
 
+    /// <summary>
+    /// Shows both buttons again when the local player leaves, as the scene first had them, so that
+    /// the next local player's Start can find them.
+    /// </summary>
+    void OnDestroy()
+    {
+        if (isLocalPlayer)
+        {
+            GuruStartButton.SetActive(true);
+            GuruStopButton.SetActive(true);
+        }
+    }
+
     public void GuruStart()
     {
         // A call on a non-main instance is forwarded, so state and recordings always go through

@@ -116,6 +116,10 @@ public class GameTests : IDisposable
         TcpListener again = new TcpListener(IPAddress.Any, 7777);
         again.Start();
         again.Stop();
+
+        // Hosting again gives a round its Stop button.
+        Type(host, "Player GuruStart");
+        Assert.True(objects["StopButton"].activeSelf);
     }
 
     [Fact]

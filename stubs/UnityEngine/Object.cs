@@ -30,6 +30,7 @@ namespace UnityEngine
         public static void Destroy(GameObject gameObject)
         {
             Engine.scene.Remove(gameObject);
+            gameObject.components.ForEach(component => Engine.Send(component, "OnDestroy"));
         }
     }
 
