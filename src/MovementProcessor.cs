@@ -178,7 +178,7 @@ public class MovementProcessor : Singleton<MovementProcessor>
     {
         var res = new LinkedList<MovementSample>();
 
-        StreamReader sr = new StreamReader(File.OpenRead(filePath));
+        using StreamReader sr = new StreamReader(File.OpenRead(filePath));
        
         while (!sr.EndOfStream)
         {
