@@ -191,8 +191,8 @@ public class MovementProcessor : Singleton<MovementProcessor>
             ms.deltaTime = float.Parse(values[7]);
             // Column 8 is seconds; it is split into whole seconds and milliseconds. For 12.345
             // this gives 12 s and 345 ms. DateTime throws at 60 s or more.
-            int ms_int = (int)(float.Parse(values[8]) * 1000.0f);
-            ms.time = new DateTime(2016, 1, 1, 0, 0, ms_int / 1000, ms_int % 1000);
+            int milliseconds = (int)(float.Parse(values[8]) * 1000.0f);
+            ms.time = new DateTime(2016, 1, 1, 0, 0, milliseconds / 1000, milliseconds % 1000);
             res.AddLast(ms);
         }
 
