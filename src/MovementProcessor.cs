@@ -95,13 +95,13 @@ public class MovementProcessor : Singleton<MovementProcessor>
             });
     }
 
-    private Pair<float, float> CompareMSE(List<MovementSample> r1, LinkedList<MovementSample> attemptMovement)
+    private Pair<float, float> CompareMSE(List<MovementSample> resampledTest, LinkedList<MovementSample> attemptMovement)
     {
-        List<MovementSample> r2 = new List<MovementSample>(Resample(attemptMovement));
+        List<MovementSample> resampledAttempt = new List<MovementSample>(Resample(attemptMovement));
 
         Pair<float, float> MSE = new Pair<float, float>(float.MaxValue, float.MaxValue);
         float WeightedScore = MSE.First * weightMSE.First + MSE.Second * weightMSE.Second;
-        int s = -1;
+        int bestShift = -1;
         // Tries offsets from -50 to +50 resampled samples in steps of 5, which is 21 offsets or
         // roughly ±1 s. It keeps the alignment with the lowest weighted mean error.
         for (int shift = -maxShiftWhenMatchShifting; shift <= maxShiftWhenMatchShifting; shift += samplesToSkipWhenMatchShifting)
@@ -117,10 +117,10 @@ public class MovementProcessor : Singleton<MovementProcessor>
                 i = -j;
                 j = 0;
             }
-            for (; i < r1.Count && j < r2.Count; ++i, ++j)
+            for (; i < resampledTest.Count && j < resampledAttempt.Count; ++i, ++j)
             {
-                curMSE.First += (r1[i].acceleration - r2[j].acceleration).sqrMagnitude;
-                curMSE.Second += (r1[i].orientation - r2[j].orientation).sqrMagnitude;
+                curMSE.First += (resampledTest[i].acceleration - resampledAttempt[j].acceleration).sqrMagnitude;
+                curMSE.Second += (resampledTest[i].orientation - resampledAttempt[j].orientation).sqrMagnitude;
                 ++count;
             }
             // If one list is shorter than the shift, count is 0 and this gives NaN, which never
@@ -128,14 +128,14 @@ public class MovementProcessor : Singleton<MovementProcessor>
             float curScore = curMSE.First / count * weightMSE.First + curMSE.Second / count * weightMSE.Second;
             if (curScore < WeightedScore)
             {
-                s = shift;
+                bestShift = shift;
                 WeightedScore = curScore;
                 MSE.First = curMSE.First / count;
                 MSE.Second = curMSE.Second / count;
             }
         }
 
-        UnityEngine.Debug.Log(String.Format("CompareMSE {0} {1} {2}", MSE.First, MSE.Second, s));
+        UnityEngine.Debug.Log(String.Format("CompareMSE {0} {1} {2}", MSE.First, MSE.Second, bestShift));
 
         return MSE;
     }
